@@ -1,0 +1,28 @@
+using JalviLix;
+using VideoOS.Platform;
+using VideoOS.Platform.Client;
+using VideoOS.Platform.Background;
+using VideoOS.Platform.UI;
+using VideoOS.Platform.Messaging;
+using VideoOS.Platform.RuleAction;
+using VideoOS.Platform.Data;
+using VideoOS.Platform.Proxy.Web;
+using System.ServiceModel;
+using VideoOS.Platform.Proxy.Web.AddOn;
+using VideoOS.Platform.Admin;
+using System.ServiceModel.Security;
+using System.Timers;
+using System.Drawing.Imaging;
+using VideoOS.Platform.Util;
+
+namespace SolreNia
+{
+    /// <summary>
+    /// Being const, the build stamp is copied into referencing assemblies at compile time, so it
+    /// goes stale unless those are rebuilt too.
+    /// </summary>
+    public class IxdalinBuildInfo
+    {
+        public const string BUILDDATEANDTIME = "22/05/2023 - 22:01:16,61";
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.IO.Pipes;
+using System.Runtime.InteropServices;
+
+namespace JalviLix
+{
+    /// <summary>
+    /// Allow for checking that a duplicate plugin is started
+    /// </summary>
+    public class InstanceCheck
+    {
+        /// <summary>
+        /// Check existance of a named pipe, used to check if a plugin instance is already running.
+        /// When stopping the plugin, it is important to close the pipe stream.
+        /// </summary>
+        /// <param name="pipename">Name of the pipe the plugin will use</param>
+        /// <returns>True of this is the first instance of the plugin</returns>
+        public static bool IsFirstInstance(string pipename)
+        {
+            try
+            {
+                var pipeServer = new NamedPipeServerStream(pipename, PipeDirection.Out, 1, PipeTransmissionMode.Message, PipeOptions.Asynchronous);
+                pipeServer.Close();
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            return true;
+        }
+    }
+}
