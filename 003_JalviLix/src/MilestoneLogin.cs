@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
-using VideoOS.Platform.License;
 using VideoOS.Platform.Login;
 using VideoOS.Platform.SDK.Platform;
 using Environment = VideoOS.Platform.SDK.Environment;

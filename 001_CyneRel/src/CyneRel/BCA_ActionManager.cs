@@ -453,7 +453,7 @@ namespace CyneRel
 
 
                     RcpCommand aCommand = new RcpCommand();
-                    RcpCommand getCmd = aCommand.GetRcpCommand(commandStr, 0);
+                    iRcpCommand getCmd = aCommand.GetRcpCommand(commandStr, 0);
                     // The channel is the only parameter of the rule-name query, so the reply lists
                     // the rules of that channel.
                     string parameter = getCmd.getCmd(Channel.ToString());
@@ -557,7 +557,7 @@ namespace CyneRel
                     if (commandStr != "")
                     {
                         RcpCommand aCommand = new RcpCommand();
-                        RcpCommand getCmd = aCommand.GetRcpCommand(commandStr, 0);
+                        iRcpCommand getCmd = aCommand.GetRcpCommand(commandStr, 0);
                         // Device commands take no parameter and need no channel.
                         string parameter = getCmd.getCmd("");
 
