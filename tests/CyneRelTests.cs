@@ -12,9 +12,9 @@ namespace IxdalinTests
     {
         private static void Execute(string actionName, BaseEvent source, params Item[] cameras)
         {
-            EventServerHost.Events.Clear();
-            EventServerHost.Commands.Clear();
-            var actionManager = EventServerHost.Definition.ActionManager;
+            Host.Events.Clear();
+            Host.Commands.Clear();
+            var actionManager = Host.EventServer.ActionManager;
             Guid id = actionManager.GetActionDefinitions().Single(a => a.Name == actionName).Id;
             actionManager.ExecuteAction(id, new Collection<FQID>(cameras.Select(c => c.FQID).ToList()), source);
             EnvironmentManager.Instance.WaitForPostedMessages();
@@ -28,7 +28,7 @@ namespace IxdalinTests
         [Fact]
         public void RegistersItemNodeEventTypesAndActions()
         {
-            var node = EventServerHost.Definition.ItemNodes.Single();
+            var node = Host.EventServer.ItemNodes.Single();
             Assert.Equal(VideoOS.Platform.Admin.ItemsAllowed.Many, node.ItemsAllowed);
             var group = node.ItemManager.GetKnownEventGroups(CultureInfo.InvariantCulture).Single();
             var types = node.ItemManager.GetKnownEventTypes(CultureInfo.InvariantCulture);
@@ -41,7 +41,7 @@ namespace IxdalinTests
                 Assert.Equal("IXDALIN Analytics alarm stopped #" + n, types[2 * n + 1].Message);
             }
 
-            var actions = EventServerHost.Definition.ActionManager.GetActionDefinitions();
+            var actions = Host.EventServer.ActionManager.GetActionDefinitions();
             Assert.Equal(41, actions.Count);
             Assert.Equal(9, actions.Count(a => a.ActionItemKind != null));
             Assert.All(actions.Where(a => a.ActionItemKind != null), a => Assert.Equal(new[] { Kind.Camera }, a.ActionItemKind.ItemKinds));
@@ -50,24 +50,24 @@ namespace IxdalinTests
         [Fact]
         public void DeviceActionSendsItsCommandToEachCamera()
         {
-            Item mic = EventServerHost.Camera("Mast MIC"), entrance = EventServerHost.Camera("Entrance");
+            Item mic = Host.Camera("Mast MIC"), entrance = Host.Camera("Entrance");
             Execute("Ixdalin: Wiper mode: ON", EventFrom(entrance), mic, entrance);
 
-            Assert.Equal(new[] { mic.FQID, entrance.FQID }, EventServerHost.Commands.Select(c => c.Key));
-            Assert.All(EventServerHost.Commands, c => Assert.Equal("command=0x09a5&type=P_OCTET&direction=WRITE&num=1&payload=0x8100040241030001", c.Value));
-            Assert.Empty(EventServerHost.Events);
+            Assert.Equal(new[] { mic.FQID, entrance.FQID }, Host.Commands.Select(c => c.Key));
+            Assert.All(Host.Commands, c => Assert.Equal("command=0x09a5&type=P_OCTET&direction=WRITE&num=1&payload=0x8100040241030001", c.Value));
+            Assert.Empty(Host.Events);
         }
 
         [Fact]
         public void AnalyticsActionRaisesTheEventNamedAfterTheRule()
         {
-            var types = EventServerHost.Definition.ItemNodes[0].ItemManager.GetKnownEventTypes(CultureInfo.InvariantCulture);
+            var types = Host.EventServer.ItemNodes[0].ItemManager.GetKnownEventTypes(CultureInfo.InvariantCulture);
             foreach (string edge in new[] { "started", "stopped" })
             {
-                Execute("Ixdalin: Analytics Event #2 " + edge, EventFrom(EventServerHost.Camera("Entrance")));
+                Execute("Ixdalin: Analytics Event #2 " + edge, EventFrom(Host.Camera("Entrance")));
 
-                Assert.Equal(2, EventServerHost.Events.Count);
-                EventHeader header = EventServerHost.Events[0].EventHeader;
+                Assert.Equal(2, Host.Events.Count);
+                EventHeader header = Host.Events[0].EventHeader;
                 Assert.Equal("IXDALIN Analytics alarm " + edge + " #2", header.Message);
                 Assert.Equal(types.Single(t => t.Message == header.Message).ID, header.MessageId);
                 Assert.Equal("Gate line", header.Name);
@@ -79,27 +79,27 @@ namespace IxdalinTests
         [Fact]
         public void RuleQueryUsesTheChannelOfTheNameAndUnknownTypesStayNumbered()
         {
-            Execute("Ixdalin: Analytics Event #1 started", EventFrom(EventServerHost.Camera("Encoder##2")));
-            Assert.EndsWith("direction=READ&num=2", EventServerHost.Commands.Single().Value);
-            Assert.Equal("Yard", EventServerHost.Events[0].EventHeader.Name);
+            Execute("Ixdalin: Analytics Event #1 started", EventFrom(Host.Camera("Encoder##2")));
+            Assert.EndsWith("direction=READ&num=2", Host.Commands.Single().Value);
+            Assert.Equal("Yard", Host.Events[0].EventHeader.Name);
 
-            Execute("Ixdalin: Analytics Event #2 started", EventFrom(EventServerHost.Camera("Mast MIC")));
-            Assert.EndsWith("direction=READ&num=1", EventServerHost.Commands.Single().Value);
-            Assert.Equal("Unknown Type: 12", EventServerHost.Events[0].EventHeader.Type);
+            Execute("Ixdalin: Analytics Event #2 started", EventFrom(Host.Camera("Mast MIC")));
+            Assert.EndsWith("direction=READ&num=1", Host.Commands.Single().Value);
+            Assert.Equal("Unknown Type: 12", Host.Events[0].EventHeader.Type);
         }
 
         [Fact]
         public void CameraWithTooFewRulesRaisesNothing()
         {
-            Execute("Ixdalin: Analytics Event #4 started", EventFrom(EventServerHost.Camera("Entrance")));
-            Assert.Single(EventServerHost.Commands);
-            Assert.Empty(EventServerHost.Events);
+            Execute("Ixdalin: Analytics Event #4 started", EventFrom(Host.Camera("Entrance")));
+            Assert.Single(Host.Commands);
+            Assert.Empty(Host.Events);
         }
 
         [Fact]
         public void OnlyRuleNameRepliesAreParsed()
         {
-            var actionManager = (CyneRel.BCA_ActionManager)EventServerHost.Definition.ActionManager;
+            var actionManager = (CyneRel.BCA_ActionManager)Host.EventServer.ActionManager;
             string rules = "00010001" + "0102" + "5A31" + new string('0', 124);
             uint type = 99;
             string name = "";

@@ -10,16 +10,12 @@ using VideoOS.Platform.UI;
 using VideoOS.Platform.Messaging;
 using VideoOS.Platform.RuleAction;
 using VideoOS.Platform.Data;
-using VideoOS.Platform.Proxy.Web;
 using System.ServiceModel;
-using VideoOS.Platform.Proxy.Web.AddOn;
 using VideoOS.Platform.Admin;
 using System.ServiceModel.Security;
 using System.Timers;
 using System.Drawing.Imaging;
-using VideoOS.Platform.Util;
 using SolreNia;
-using VideoOS.Platform.Config;
 using ipp_dotnet__vcd_decoder;
 
 namespace FenmeFen
@@ -100,8 +96,8 @@ namespace FenmeFen
             EnvironmentManager.Instance.Log(false, Background.BIT_Background.NameSatic, "Init: " + pluginName);
         }
         /// <summary>
-        /// Which parts get registered depends on the host. The Smart Client gets both toolbar
-        /// buttons, the background plugin and the options page. Administration gets only the
+        /// Which parts get registered depends on the host. The Smart Client gets the three toolbar
+        /// buttons, the side panel, the background plugin and the options page. Administration gets only the
         /// tracking permission. Any other environment registers nothing.
         /// </summary>
         public override void Init()
@@ -112,6 +108,8 @@ namespace FenmeFen
             {
                 _viewItemToolbarPlugins.Add(new Client.ToolbarPluginTracker());
 	                _viewItemToolbarPlugins.Add(new Client.ToolbarPluginObjectProp());
+                _viewItemToolbarPlugins.Add(new Client.ToolbarPluginMICAcessories());
+                _sidePanelPlugins.Add(new Client.BIT_SidePanel());
                 _backgroundPlugins.Add(new Background.BIT_Background());
                 _optionsDialogPlugins.Add(new Client.BIT_OptionsDialogPlugin());
 

@@ -27,10 +27,17 @@ namespace PluginHost
                 case "eventserver":
                     EventServer(args.Length > 1 ? args[1] : "cameras.txt");
                     return 0;
+                case "smartclient":
+                    EnvironmentManager.Instance.EnvironmentType = EnvironmentType.SmartClient;
+                    List<Item> cameras = CameraFile.Load(args.Length > 1 ? args[1] : "cameras.txt");
+                    CameraStandIn.Start();
+                    System.Windows.Forms.Application.EnableVisualStyles();
+                    System.Windows.Forms.Application.Run(new SmartClientWindow(cameras));
+                    return 0;
                 case "login":
                     return Login(args);
                 default:
-                    Console.WriteLine("usage: PluginHost admin | eventserver [cameras file] | login <uri> <user> <password> [basic]");
+                    Console.WriteLine("usage: PluginHost admin | eventserver [cameras file] | smartclient [cameras file] | login <uri> <user> <password> [basic]");
                     return 1;
             }
         }
@@ -49,6 +56,12 @@ namespace PluginHost
                 foreach (EventType type in node.ItemManager.GetKnownEventTypes(CultureInfo.CurrentCulture))
                     Console.WriteLine("  Event type: " + type.Message + " " + type.ID + (type.SourceKinds.Contains(Kind.Camera) ? " (cameras)" : ""));
             }
+
+            var smartClientPlugin = new FenmeFen.BCA_Definition();
+            smartClientPlugin.Init();
+            Console.WriteLine("Plug-in: " + smartClientPlugin.Name + " " + smartClientPlugin.VersionString + " (" + smartClientPlugin.Manufacturer + ")");
+            foreach (var action in smartClientPlugin.SecurityActions)
+                Console.WriteLine("  Security action: " + action.Key + " '" + action.Name + "'");
         }
 
         private static void EventServer(string camerasFile)

@@ -1,11 +1,12 @@
 // Stand-in for the Ixdalin cameras and the recording server's driver: answers each
 // Control.DriverCommand posted to a camera of the host's configuration with a
 // Control.DriverResponse, computed from that camera's data (rules, PTZ tracking mode, MIC
-// accessories). A command the camera cannot do fails.
+// accessories), after a network round trip. A command the camera cannot do fails.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using VideoOS.Platform;
 using VideoOS.Platform.Messaging;
 
@@ -15,6 +16,7 @@ namespace IxdalinCameras
     {
         private const string GetCameraType = "0x810004022001";
         private const string GetIlluminationCapabilities = "0x810004041201";
+        private const int RoundTripMs = 50;
         private static object _receiver;
 
         public static void Start()
@@ -36,6 +38,7 @@ namespace IxdalinCameras
             string hex = rcp["command"];
             bool read = rcp["direction"] == "READ";
             string result = Answer(camera, hex, read, rcp);
+            Thread.Sleep(RoundTripMs);
 
             EnvironmentManager.Instance.SendMessage(new Message(MessageId.Control.DriverResponse, new DriverResponseData
             {

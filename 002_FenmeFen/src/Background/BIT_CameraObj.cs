@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Input;
 using System.Threading;
-using VideoOS.Platform.Util;
 using JalviLix;
 using Shapes = System.Windows.Shapes;
 
@@ -80,7 +79,7 @@ namespace FenmeFen.Background
                 camDetails = DriverHelper.GetCameraDetails(_CameraFQID);
                 // camDetails is dereferenced here, so a null result goes to the catch below.
                 EnvironmentManager.Instance.Log(false, BCA_Definition.StaticName + ": ", "CamDetails: "+ camDetails.Name+ " : "+ camDetails.Address + " : "+camDetails.Driver);
-                if (DriverHelper.IsBoschCamera(camDetails))
+                if (DriverHelper.IsIxdalinCamera(camDetails))
                     IsBosch = BOSCHCam.IS_BOSCH;
             }
             catch (Exception ex)
@@ -276,7 +275,7 @@ namespace FenmeFen.Background
                 "Control.DriverCommand",
                 new DriverCommandData
                 {
-                    Command = RcpCommand.BoschGetCommand,
+                    Command = RcpCommand.IxdalinGetCommand,
                     Parameter = _rcpCommand.GetRcpCommand("SET.OBJECT", 0).getCmd(shape.Tag.ToString())
                 }), _CameraFQID);
         }
@@ -406,5 +405,26 @@ namespace FenmeFen.Background
             }
         }
 
+    }
+
+    internal enum BOSCHCam
+    {
+        UNKNOWN,
+        IS_BOSCH,
+        NOT_BOSCH
+    }
+
+    internal enum PTZmode
+    {
+        UNKNOWN,
+        IS_PTZ,
+        NOT_PTZ
+    }
+
+    internal enum ACCESSSTATE
+    {
+        UNKOWN,
+        GRANTED,
+        DENIED
     }
 }

@@ -3,7 +3,6 @@ using VideoOS.Platform.Client;
 namespace FenmeFen.Client
 {
     using VideoOS.Platform;
-    using VideoOS.Platform.ViewItemManagers;
 
     public class BAC_ViewItemManager : ViewItemManager
     {

@@ -6,14 +6,11 @@ using VideoOS.Platform.UI;
 using VideoOS.Platform.Messaging;
 using VideoOS.Platform.RuleAction;
 using VideoOS.Platform.Data;
-using VideoOS.Platform.Proxy.Web;
 using System.ServiceModel;
-using VideoOS.Platform.Proxy.Web.AddOn;
 using VideoOS.Platform.Admin;
 using System.ServiceModel.Security;
 using System.Timers;
 using System.Drawing.Imaging;
-using VideoOS.Platform.Util;
 
 namespace SolreNia
 {
