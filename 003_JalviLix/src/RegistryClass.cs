@@ -111,7 +111,7 @@ namespace JalviLix
                 {
                     return true;
                 }
-                sk1.DeleteValue(KeyName);
+                sk1.DeleteValue(KeyName.ToUpper());
                 return true;
             }
             catch (Exception e) { SetError(e, "Deleting SubKey " + _regKey); return false; }
