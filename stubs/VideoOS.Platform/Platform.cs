@@ -29,7 +29,6 @@ namespace VideoOS.Platform
     public class Kind
     {
         public static readonly Guid Camera = new Guid("5135BA21-F1DC-4321-806A-6CE2017343C0");
-        public static readonly Guid Hardware = new Guid("6C1B2E5E-5C3B-4F0B-9E0B-2D1D3F1A7E01");
     }
 
     /// <summary>
@@ -112,11 +111,6 @@ namespace VideoOS.Platform
         public void AddItem(Item item)
         {
             _items[item.FQID] = item;
-        }
-
-        public void Clear()
-        {
-            _items.Clear();
         }
 
         public Item GetItem(FQID fqid)

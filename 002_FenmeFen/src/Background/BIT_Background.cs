@@ -90,7 +90,7 @@ namespace FenmeFen.Background
             if (camera == null || capabilities == null)
                 return;
             capabilities.CameraFQID = camera;
-            _cameraCapaLookUptable.AddOrUpdate(camera, capabilities, (key, existing) => capabilities);
+            _cameraCapaLookUptable[camera] = capabilities;
         }
 
         /// <summary>
