@@ -102,18 +102,23 @@ namespace FenmeFen.Background
             string ptz;
             if (item == null || !item.Properties.TryGetValue("PTZ", out ptz) || ptz != "Yes")
                 return false;
-            PostRcpCommand(camera, "GET.MODE", new CapaQuery { Camera = camera, Command = "GET.MODE" });
+            PostCapaQuery(camera, "GET.MODE");
             return true;
         }
 
         internal static bool Get_CameraTypeOnFQID(FQID camera)
         {
-            return PostRcpCommand(camera, "GET_CAMERA_TYPE", new CapaQuery { Camera = camera, Command = "GET_CAMERA_TYPE" });
+            return PostCapaQuery(camera, "GET_CAMERA_TYPE");
         }
 
         internal static bool Get_MicIlluminCapaOnFQID(FQID camera)
         {
-            return PostRcpCommand(camera, "MIC_ILLUMIN_CAPA", new CapaQuery { Camera = camera, Command = "MIC_ILLUMIN_CAPA" });
+            return PostCapaQuery(camera, "MIC_ILLUMIN_CAPA");
+        }
+
+        private static bool PostCapaQuery(FQID camera, string command)
+        {
+            return PostRcpCommand(camera, command, new CapaQuery { Camera = camera, Command = command });
         }
 
         /// <summary>
