@@ -60,8 +60,9 @@ namespace IxdalinCameras
                 return RuleNames(camera, int.Parse(rcp["num"]));
             if (hex == "0x0b40" && Has(camera, "PTZ"))
             {
+                string mode;
                 if (read)
-                    return camera.Properties.TryGetValue("TrackingMode", out payload) ? int.Parse(payload).ToString("X2") : "00";
+                    return camera.Properties.TryGetValue("TrackingMode", out mode) ? int.Parse(mode).ToString("X2") : "00";
                 camera.Properties["TrackingMode"] = payload;
                 return "";
             }
