@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Timers;
+using System.Threading;
 using System.Xml;
 using FenmeFen.Client;
 using ipp_dotnet__vcd_decoder;
@@ -16,7 +16,8 @@ namespace FenmeFen.Background
     /// <summary>
     /// Smart Client background plugin. It keeps the capabilities of each camera shown for the
     /// toolbar buttons, asks the cameras for them and sends every update as BIT.ToolBar. It also
-    /// forwards theme changes and keeps the tracks of PTZ cameras alive.
+    /// forwards theme changes and keeps the tracks of PTZ cameras alive on an STA thread of its own,
+    /// as the camera objects hold WPF shapes.
     /// </summary>
     internal class BIT_Background : BackgroundPlugin
     {
@@ -32,7 +33,8 @@ namespace FenmeFen.Background
         private readonly Dictionary<FQID, BIT_CameraObj> _cameraObjects = new Dictionary<FQID, BIT_CameraObj>();
         private object _responseReceiver;
         private object _themeChangeReceiver;
-        private Timer _keepAliveTimer;
+        private Thread _keepAliveThread;
+        private readonly ManualResetEvent _closing = new ManualResetEvent(false);
 
         /// <summary>
         /// Sync object of the capability queries, so their replies are told from others.
@@ -62,14 +64,18 @@ namespace FenmeFen.Background
         {
             _responseReceiver = EnvironmentManager.Instance.RegisterReceiver(ResponseHandler, new MessageIdFilter(MessageId.Control.DriverResponse));
             _themeChangeReceiver = EnvironmentManager.Instance.RegisterReceiver(ThemeChangeHandler, new MessageIdFilter(MessageId.SmartClient.ThemeChangedIndication));
-            _keepAliveTimer = new Timer(KeepAliveIntervalMs);
-            _keepAliveTimer.Elapsed += (sender, e) => KeepAliveAll();
-            _keepAliveTimer.Enabled = true;
+            _keepAliveThread = new Thread(() =>
+            {
+                while (!_closing.WaitOne(KeepAliveIntervalMs))
+                    KeepAliveAll();
+            }) { IsBackground = true };
+            _keepAliveThread.SetApartmentState(ApartmentState.STA);
+            _keepAliveThread.Start();
         }
 
         public override void Close()
         {
-            _keepAliveTimer?.Dispose();
+            _closing.Set();
             EnvironmentManager.Instance.UnRegisterReceiver(_responseReceiver);
             EnvironmentManager.Instance.UnRegisterReceiver(_themeChangeReceiver);
         }
