@@ -33,7 +33,6 @@ namespace FenmeFen.Background
         private readonly Dictionary<FQID, BIT_CameraObj> _cameraObjects = new Dictionary<FQID, BIT_CameraObj>();
         private object _responseReceiver;
         private object _themeChangeReceiver;
-        private Thread _keepAliveThread;
         private readonly ManualResetEvent _closing = new ManualResetEvent(false);
 
         /// <summary>
@@ -64,13 +63,13 @@ namespace FenmeFen.Background
         {
             _responseReceiver = EnvironmentManager.Instance.RegisterReceiver(ResponseHandler, new MessageIdFilter(MessageId.Control.DriverResponse));
             _themeChangeReceiver = EnvironmentManager.Instance.RegisterReceiver(ThemeChangeHandler, new MessageIdFilter(MessageId.SmartClient.ThemeChangedIndication));
-            _keepAliveThread = new Thread(() =>
+            var keepAliveThread = new Thread(() =>
             {
                 while (!_closing.WaitOne(KeepAliveIntervalMs))
                     KeepAliveAll();
             }) { IsBackground = true };
-            _keepAliveThread.SetApartmentState(ApartmentState.STA);
-            _keepAliveThread.Start();
+            keepAliveThread.SetApartmentState(ApartmentState.STA);
+            keepAliveThread.Start();
         }
 
         public override void Close()
