@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO.Pipes;
 using System.Runtime.InteropServices;
 
@@ -9,9 +10,11 @@ namespace JalviLix
     /// </summary>
     public class InstanceCheck
     {
+        private static readonly List<NamedPipeServerStream> _pipeServers = new List<NamedPipeServerStream>();
+
         /// <summary>
         /// Check existance of a named pipe, used to check if a plugin instance is already running.
-        /// When stopping the plugin, it is important to close the pipe stream.
+        /// The pipe stays open until the process ends, so a later instance finds the name taken.
         /// </summary>
         /// <param name="pipename">Name of the pipe the plugin will use</param>
         /// <returns>True of this is the first instance of the plugin</returns>
@@ -20,7 +23,7 @@ namespace JalviLix
             try
             {
                 var pipeServer = new NamedPipeServerStream(pipename, PipeDirection.Out, 1, PipeTransmissionMode.Message, PipeOptions.Asynchronous);
-                pipeServer.Close();
+                _pipeServers.Add(pipeServer);
             }
             catch (Exception)
             {

@@ -67,7 +67,7 @@ namespace JalviLix
                 _eventLog?.WriteEntry("Error in setup: " + ex.Message, EventLogEntryType.Error);
                 return false;
             }
-            if (mode != "Basic")
+            if (mode != "Basic" && (user != "" || pw != ""))
             {
                 var cred1 = new NetworkCredential(user, pw);
                 Environment.AddServer(new Uri(where), cred1);

@@ -76,6 +76,7 @@ namespace JalviLix
                 return (string)sk1.GetValue(KeyName.ToUpper());
             }
             catch (Exception e) { SetError(e, "Reading registry " + KeyName.ToUpper()); return null; }
+            finally { sk1.Close(); }
         }
 
         /// <summary>
@@ -89,7 +90,10 @@ namespace JalviLix
             LastError = "";
             try
             {
-                _baseRegistryKey.CreateSubKey(_regKey).SetValue(KeyName.ToUpper(), Value);
+                using (RegistryKey sk1 = _baseRegistryKey.CreateSubKey(_regKey))
+                {
+                    sk1.SetValue(KeyName.ToUpper(), Value);
+                }
                 return true;
             }
             catch (Exception e) { SetError(e, "Writing registry " + KeyName.ToUpper()); return false; }
@@ -105,14 +109,16 @@ namespace JalviLix
             // Will not raise any exception if RegistrySubKey doesn't exist.
             try
             {
-                RegistryKey sk1 = _baseRegistryKey.CreateSubKey(_regKey);
-                // If the RegistrySubKey doesn't exist -> (RegistryKey)null
-                if (sk1 == null)
+                using (RegistryKey sk1 = _baseRegistryKey.OpenSubKey(_regKey, true))
                 {
+                    // If the RegistrySubKey doesn't exist -> (RegistryKey)null
+                    if (sk1 == null)
+                    {
+                        return true;
+                    }
+                    sk1.DeleteValue(KeyName.ToUpper());
                     return true;
                 }
-                sk1.DeleteValue(KeyName.ToUpper());
-                return true;
             }
             catch (Exception e) { SetError(e, "Deleting SubKey " + _regKey); return false; }
         }
