@@ -68,6 +68,11 @@ namespace IxdalinTests
 
             Assert.True(Instance<AutoTrackerToolbarInstance>(Host.ShowCamera("Harbour PTZ")).Visible);
             Assert.Equal(EVCD_TrackerState.VCD_TRACKER_CLICK_MOVE, BIT_Background._cameraCapaLookUptable[camera].trackerState);
+
+            List<ViewItemToolbarPluginInstance> closed = Host.ShowCamera("Harbour PTZ");
+            closed.ForEach(instance => instance.Close());
+            EnvironmentManager.Instance.SendMessage(new Message("BIT.ToolBar", new FenmeFen.BCA_Definition.ToolBarMessageData { CameraFQID = camera }));
+            Assert.True(Instance<AutoTrackerToolbarInstance>(closed).Visible && Instance<ObjectPropToolbarInstance>(closed).Visible);
         }
 
         [Fact]

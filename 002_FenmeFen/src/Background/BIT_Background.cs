@@ -67,6 +67,8 @@ namespace FenmeFen.Background
             {
                 while (!_closing.WaitOne(KeepAliveIntervalMs))
                     KeepAliveAll();
+                if (_cameraObjects.Count > 0)
+                    ReleaseCameraObjects();
             }) { IsBackground = true };
             keepAliveThread.SetApartmentState(ApartmentState.STA);
             keepAliveThread.Start();
@@ -240,6 +242,17 @@ namespace FenmeFen.Background
             }
             cameraObj.CheckBoschPTZ();
             cameraObj.KeepAlive(0);
+        }
+
+        /// <summary>
+        /// Lets the camera objects go once the plugin closes, on the thread that made them. Called
+        /// only when there are any, as a host without WPF cannot compile it.
+        /// </summary>
+        private void ReleaseCameraObjects()
+        {
+            foreach (BIT_CameraObj cameraObj in _cameraObjects.Values)
+                cameraObj.Close();
+            _cameraObjects.Clear();
         }
     }
 }

@@ -43,11 +43,11 @@ namespace FenmeFen.Background
 
         public EVCD_DomeStatus DomeStatus { get; set; } = (EVCD_DomeStatus)100;
         /// <summary>
-        /// Static, so one cached answer is shared by every camera object. ResetAccess clears it for
-        /// all of them at once.
+        /// Static, so one cached answer per server is shared by every camera object of that server.
+        /// ResetAccess clears them all at once.
         /// </summary>
-        private static ACCESSSTATE UserHasITrackerAccess { get; set; } = ACCESSSTATE.UNKOWN;
-        private static ACCESSSTATE UserHasCatAccess { get; set; } = ACCESSSTATE.UNKOWN;
+        private static Dictionary<Guid, ACCESSSTATE> UserHasITrackerAccess { get; } = new Dictionary<Guid, ACCESSSTATE>();
+        private static Dictionary<Guid, ACCESSSTATE> UserHasCatAccess { get; } = new Dictionary<Guid, ACCESSSTATE>();
         internal DateTime _overlayUpdateTime;
         internal DateTime _overlayPlaybackTime;
         public PTZmode IsPTZ { get; set; }
@@ -94,50 +94,52 @@ namespace FenmeFen.Background
 
         public static void ResetAccess()
         {
-            UserHasITrackerAccess = ACCESSSTATE.UNKOWN;
-            UserHasCatAccess = ACCESSSTATE.UNKOWN;
+            UserHasITrackerAccess.Clear();
+            UserHasCatAccess.Clear();
         }
 
         public Boolean HasITrackerPersmission()
         {
-            // The check runs only once per reset. The answer is cached from the server of
-            // whichever camera asks first.
-            if (UserHasITrackerAccess == ACCESSSTATE.UNKOWN)
+            // The check runs only once per server and reset. The answer is cached for the server
+            // of the camera that asks.
+            Guid serverId = _CameraFQID.ServerId.Id;
+            if (!UserHasITrackerAccess.ContainsKey(serverId))
             {
                 // Set to GRANTED first because CheckPermission signals a refusal by throwing. Any
                 // exception from it, including one not caused by the permission itself, leaves the
                 // state DENIED.
-                UserHasITrackerAccess = ACCESSSTATE.GRANTED;
+                UserHasITrackerAccess[serverId] = ACCESSSTATE.GRANTED;
                 try
                 {
                     SecurityAccess.CheckPermission(new BCA_Definition().Id, "CONTROLTRACKING", _CameraFQID.ServerId);
                 }
                 catch (Exception)
                 {
-                    UserHasITrackerAccess = ACCESSSTATE.DENIED;
+                    UserHasITrackerAccess[serverId] = ACCESSSTATE.DENIED;
                 }
             }
 
-            return (UserHasITrackerAccess == ACCESSSTATE.GRANTED) ? true : false;
+            return (UserHasITrackerAccess[serverId] == ACCESSSTATE.GRANTED) ? true : false;
         }
 
         public Boolean HasCatPersmission()
         {
             // Same caching rule as HasITrackerPersmission, for the SHOWCATEGORIES right.
-            if (UserHasCatAccess == ACCESSSTATE.UNKOWN)
+            Guid serverId = _CameraFQID.ServerId.Id;
+            if (!UserHasCatAccess.ContainsKey(serverId))
             {
-                UserHasCatAccess = ACCESSSTATE.GRANTED;
+                UserHasCatAccess[serverId] = ACCESSSTATE.GRANTED;
                 try
                 {
                     SecurityAccess.CheckPermission(new BCA_Definition().Id, "SHOWCATEGORIES", _CameraFQID.ServerId);
                 }
                 catch (Exception)
                 {
-                    UserHasCatAccess = ACCESSSTATE.DENIED;
+                    UserHasCatAccess[serverId] = ACCESSSTATE.DENIED;
                 }
             }
 
-            return (UserHasCatAccess == ACCESSSTATE.GRANTED) ? true : false;
+            return (UserHasCatAccess[serverId] == ACCESSSTATE.GRANTED) ? true : false;
         }
 
         public void closeVCDDecoder()
@@ -305,8 +307,17 @@ namespace FenmeFen.Background
 
         #region destructors and clean up
         /// <summary>
-        /// Runs on the finalizer thread. It detaches the shape handlers and the message receiver
-        /// registered in the constructor.
+        /// Detaches the message receiver registered in the constructor. The owner calls it when it
+        /// lets the object go, as the registration would otherwise keep the object alive.
+        /// </summary>
+        internal void Close()
+        {
+            EnvironmentManager.Instance.UnRegisterReceiver(_ResponseMessageParser);
+        }
+
+        /// <summary>
+        /// Runs on the finalizer thread, once Close has detached the message receiver. It detaches
+        /// the shape handlers and the receiver.
         /// </summary>
         ~BIT_CameraObj()
         {

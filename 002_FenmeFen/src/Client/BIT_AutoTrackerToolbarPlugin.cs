@@ -90,6 +90,7 @@ namespace FenmeFen.Client
         private object _toolBarReceiver;
         private object _themeChangeObjLight;
         private object _themeChangeObjDark;
+        private ContextMenuStrip _contextMenu;
         private bool hasPTZ = false;
 
         public override void Init(Item viewItemInstance, Item window)
@@ -203,7 +204,8 @@ namespace FenmeFen.Client
             if (_received == null)
                 return;
 
-            ContextMenuStrip cms = new ContextMenuStrip();
+            _contextMenu?.Dispose();
+            ContextMenuStrip cms = _contextMenu = new ContextMenuStrip();
             cms.ShowCheckMargin = true;
 
             // Without a tracker the menu still opens, but it is empty.
@@ -253,6 +255,10 @@ namespace FenmeFen.Client
 
         public override void Close()
         {
+            EnvironmentManager.Instance.UnRegisterReceiver(_toolBarReceiver);
+            EnvironmentManager.Instance.UnRegisterReceiver(_themeChangeObjLight);
+            EnvironmentManager.Instance.UnRegisterReceiver(_themeChangeObjDark);
+            _contextMenu?.Dispose();
         }
     }
 

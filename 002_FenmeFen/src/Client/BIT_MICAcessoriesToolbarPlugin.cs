@@ -60,6 +60,7 @@ namespace FenmeFen.Client
         private Item _window = null;
         private object _toolBarReceiver;
         private BCA_Definition.ToolBarMessageData _receivedMIC;
+        private ContextMenuStrip _contextMenu;
 
         public override void Init(Item viewItemInstance, Item window)
         {
@@ -166,8 +167,8 @@ namespace FenmeFen.Client
 
             // Each submenu is added only when the stored entry lists that accessory. If none is
             // listed, the menu opens empty.
-            ContextMenuStrip cms = new ContextMenuStrip();
-            ToolStripSeparator separator = new ToolStripSeparator();
+            _contextMenu?.Dispose();
+            ContextMenuStrip cms = _contextMenu = new ContextMenuStrip();
 
             cms.ShowCheckMargin = true;
 
@@ -183,7 +184,7 @@ namespace FenmeFen.Client
                 miciRIll.DropDownItems.Add("AUTO COVERT ONLY", FenmeFen.Properties.Resources.click, autoCovertMenu_ClickIR);
                 
                 cms.Items.Add(miciRIll);
-                cms.Items.Add(separator);
+                cms.Items.Add(new ToolStripSeparator());
             }
 
             //MIC - white light illumination
@@ -195,7 +196,7 @@ namespace FenmeFen.Client
                 whiteLight.DropDownItems.Add("ON", FenmeFen.Properties.Resources.auto, onMenu_ClickWhiteLight);
                 
                 cms.Items.Add(whiteLight);
-                cms.Items.Add(separator);
+                cms.Items.Add(new ToolStripSeparator());
             }
 
             //MIC - wiper
@@ -209,7 +210,7 @@ namespace FenmeFen.Client
                 wiper.DropDownItems.Add("ONESHOT", FenmeFen.Properties.Resources.click, OneShot_ClickWiper);
                 
                 cms.Items.Add(wiper);
-                cms.Items.Add(separator);
+                cms.Items.Add(new ToolStripSeparator());
             }
 
             //MIC - washer
@@ -224,7 +225,7 @@ namespace FenmeFen.Client
                 washer.DropDownItems.Add("ON_WASHER_ONLY", FenmeFen.Properties.Resources.auto, onMenu_ClickWasher);
 
                 cms.Items.Add(washer);
-                cms.Items.Add(separator);
+                cms.Items.Add(new ToolStripSeparator());
             }
             
             cms.Show(Cursor.Position, ToolStripDropDownDirection.AboveRight);
@@ -232,6 +233,8 @@ namespace FenmeFen.Client
 
         public override void Close()
         {
+            EnvironmentManager.Instance.UnRegisterReceiver(_toolBarReceiver);
+            _contextMenu?.Dispose();
         }
     }
 }

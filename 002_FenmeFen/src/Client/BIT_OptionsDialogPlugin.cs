@@ -43,6 +43,7 @@ namespace FenmeFen.Client
         private const string propEnableNativeOverlays = "FenmeFen2.propNativeOverlaysProp";
 
         BIT_OptionsUserControl _userControl;
+        private bool _propertiesLoaded;
 
         /// <summary>
         /// These static settings are shared across the client and also read from outside this
@@ -105,9 +106,10 @@ namespace FenmeFen.Client
                 Message message = new Message(MessageId.SmartClient.SmartClientMessageCommand, data);
                 VideoOS.Platform.EnvironmentManager.Instance.SendMessage(message);
                 // Returning here leaves every setting at its type default (false, zero, null),
-                // because none of the loads below run.
+                // because none of the loads below run, and DumpProperties then saves nothing.
                 return;
             }
+            _propertiesLoaded = true;
 
             // In offline mode the stored values are not loaded, so each GetProperty below may
             // return null and the defaults apply.
@@ -312,11 +314,14 @@ namespace FenmeFen.Client
         }
 
         /// <summary>
-        /// Writes every setting back under its key and then saves. Booleans and decimals are stored
+        /// Writes every setting back under its key and then saves, unless the constructor returned
+        /// before loading them. Booleans and decimals are stored
         /// through ToString and read back with Convert, so both sides use the current culture.
         /// </summary>
         private void DumpProperties()
         {
+            if (!_propertiesLoaded)
+                return;
             SetProperty(propEnabled, EnablePlugin.ToString());
             SetProperty(propEnabledKeepAlive, EnableKeepAlive.ToString());
             SetProperty(propEnabledObjects, EnableObjectClassification.ToString());

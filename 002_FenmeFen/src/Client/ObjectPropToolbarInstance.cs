@@ -67,11 +67,10 @@ namespace FenmeFen.Client
                         }
                     }
 
-                    // This overwrites the registration handle with the message data. After the
-                    // first message, the handle returned by RegisterReceiver is no longer held in
-                    // this field.
-                    _toolBarReceiver = null;
-                    _toolBarReceiver = tmp;
+                    // The message data is kept, but the next Activate reads the table again before
+                    // using it.
+                    _received = null;
+                    _received = tmp;
                   
                 }
             }
@@ -131,6 +130,7 @@ namespace FenmeFen.Client
 
         public override void Close()
         {
+            EnvironmentManager.Instance.UnRegisterReceiver(_toolBarReceiver);
         }
 
     }
