@@ -89,11 +89,16 @@ namespace IxdalinTests
         }
 
         [Fact]
-        public void CameraWithTooFewRulesRaisesNothing()
+        public void MissingRulesAndNamesFillingTheFieldStillRaiseTheEvent()
         {
             Execute("Ixdalin: Analytics Event #4 started", EventFrom(Host.Camera("Entrance")));
             Assert.Single(Host.Commands);
-            Assert.Empty(Host.Events);
+            Assert.Equal(2, Host.Events.Count);
+            Assert.Equal("Unknown Type: 99", Host.Events[0].EventHeader.Type);
+            Assert.Equal("", Host.Events[0].EventHeader.Name);
+
+            Execute("Ixdalin: Analytics Event #3 stopped", EventFrom(Host.Camera("Encoder##2")));
+            Assert.Equal("Perimeter fence north between the east gate and the loading bays", Host.Events[0].EventHeader.Name);
         }
 
         [Fact]

@@ -38,8 +38,8 @@ namespace CyneRel
         }
 
         /// <summary>
-        /// Init may run more than once on the same instance; the node list is guarded, but a new
-        /// action manager and another background worker are added on each call.
+        /// Init may run more than once on the same instance; the node list, the action manager and
+        /// the background worker are each made once.
         /// </summary>
         public override void Init()
         {
@@ -71,10 +71,12 @@ namespace CyneRel
 
             // Assigned after the item nodes are built; the ActionManager getter returns null if
             // read before Init.
-            _actionManager = new BCA_ActionManager();
+            if (_actionManager == null)
+                _actionManager = new BCA_ActionManager();
 
             // Make Background Manager known to the MIP SDK framework
-            _backgroundPlugins.Add(new BIT_BackgroundActionManager());
+            if (_backgroundPlugins.Count == 0)
+                _backgroundPlugins.Add(new BIT_BackgroundActionManager());
 
         }
 
@@ -98,7 +100,7 @@ namespace CyneRel
         public override List<VideoOS.Platform.Admin.ItemNode> ItemNodes { get { return _itemNodes; } }
 
         /// <summary>
-        /// Returns the live list, which grows by one background worker each time Init runs.
+        /// Returns the live list, which holds one background worker once Init has run.
         /// </summary>
         public override List<VideoOS.Platform.Background.BackgroundPlugin> BackgroundPlugins { get { return _backgroundPlugins; } }
 

@@ -118,9 +118,9 @@ namespace CyneRel
             {
                 DriverResponseData data = message.Data as DriverResponseData;
                 var sync = data.SyncObject as SyncClass;
-                // Responses whose sync object is not a SyncClass come from other senders and are
-                // ignored.
-                if (sync == null)
+                // Responses whose sync object is not a SyncClass come from other senders, and those
+                // whose sync object has no FQID answer device commands; both are ignored.
+                if (sync == null || sync.FQID == null)
                 {
                     return null; // no sync object
                 }
@@ -154,8 +154,8 @@ namespace CyneRel
 
                 // Rule names come from fixed 64-byte fields padded with NUL bytes, so the text is
                 // cut at the first NUL. For example, "Zone A" followed by 58 NULs becomes "Zone
-                // A".
-                String realyRuleName = ruleName.Substring(0, ruleName.IndexOf('\0'));// remove trailing zeros
+                // A". A name that fills all 64 bytes, or none when the rule is not found, is kept.
+                String realyRuleName = ruleName.IndexOf('\0') < 0 ? ruleName : ruleName.Substring(0, ruleName.IndexOf('\0'));// remove trailing zeros
 
                 // create event using sync
                 // populate event with data and call api send event message
@@ -231,7 +231,7 @@ namespace CyneRel
             }
             catch (Exception e)
             {
-                EnvironmentManager.Instance.Log(true, "Ixdalin Enhanced Metadata Actions", " Exeption: " + e.InnerException);
+                EnvironmentManager.Instance.Log(true, "Ixdalin Enhanced Metadata Actions", " Exeption: " + e.Message);
             }
 
             return null; // no response
@@ -562,8 +562,7 @@ namespace CyneRel
                         string parameter = getCmd.getCmd("");
 
                         // This sync object has no FQID and no rule. Its reply goes through
-                        // _ResponseHandler but raises no named event, because the 0x0b2b check in
-                        // ParseResponse does not match.
+                        // _ResponseHandler but raises no event, because the sync object has no FQID.
                         var sync = new SyncClass
                         {
                             CameraName = item.Name,
