@@ -155,7 +155,8 @@ namespace CyneRel
                 // Rule names come from fixed 64-byte fields padded with NUL bytes, so the text is
                 // cut at the first NUL. For example, "Zone A" followed by 58 NULs becomes "Zone
                 // A". A name that fills all 64 bytes, or none when the rule is not found, is kept.
-                String realyRuleName = ruleName.IndexOf('\0') < 0 ? ruleName : ruleName.Substring(0, ruleName.IndexOf('\0'));// remove trailing zeros
+                int firstNul = ruleName.IndexOf('\0');
+                String realyRuleName = firstNul < 0 ? ruleName : ruleName.Substring(0, firstNul);// remove trailing zeros
 
                 // create event using sync
                 // populate event with data and call api send event message
