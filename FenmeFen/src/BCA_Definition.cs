@@ -27,8 +27,7 @@ namespace FenmeFen
     internal class VersionInfo
     {
         /// <summary>
-        /// Keep this identical to the VersionString literal below, trailing space included; the two
-        /// are not linked.
+        /// Reported as VersionString below.
         /// </summary>
         public const string VersionInfoString = "1.4.42.73 ";
     }
@@ -181,12 +180,12 @@ namespace FenmeFen
 
         public override string Manufacturer
         {
-            get { return "Ixdalin Security Systems B.V."; }
+            get { return IxdalinCommons.CompanyName; }
         }
 
         public override string VersionString
         {
-            get { return "1.4.42.73 "; }
+            get { return VersionInfo.VersionInfoString; }
         }
 
         public override Image Icon

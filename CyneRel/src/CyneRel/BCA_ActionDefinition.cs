@@ -93,7 +93,7 @@ namespace CyneRel
 
         public override string Name { get { return "Ixdalin Enhanced Metadata Actions"; } }
 
-        public override string Manufacturer { get { return "Ixdalin Security Systems B.V."; } }
+        public override string Manufacturer { get { return JalviLix.IxdalinCommons.CompanyName; } }
 
         public override string VersionString { get { return VersionInfo.VersionInfoString; } }
 

@@ -103,7 +103,7 @@ namespace CyneRel
         {
             // Every Control.DriverResponse reaches this handler, whether or not this class posted
             // the command. The sync object is what ties a response back to its request.
-            _ResponseMessageParser = EnvironmentManager.Instance.RegisterReceiver(_ResponseHandler, new MessageIdFilter("Control.DriverResponse"));
+            _ResponseMessageParser = EnvironmentManager.Instance.RegisterReceiver(_ResponseHandler, new MessageIdFilter(MessageId.Control.DriverResponse));
         }
         #region Response parser
         /// <summary>
@@ -213,7 +213,7 @@ namespace CyneRel
                     Description = "IXDALIN ANALYTICS EVENT: " + EventMessage + " : " + ruleTypeString + " : " + realyRuleName,
                     Vendor = new Vendor
                     {
-                        Name = "Ixdalin Security Systems B.V."
+                        Name = IxdalinCommons.CompanyName
                     },
                     StartTime = sync.Timestamp
                 };
@@ -224,10 +224,10 @@ namespace CyneRel
                     EnvironmentManager.Instance.Log(false, "Ixdalin Enhanced Metadata Actions: SendNewMessage", " Message: " +  evt.EventHeader.Message + " ID: " + evt.EventHeader.MessageId.ToString() );
 
                     // Server.NewEventCommand is sent to send analytics events generated in the background plugin to the server.
-                    EnvironmentManager.Instance.SendMessage(new Message("Server.NewEventCommand") { Data = evt });
+                    EnvironmentManager.Instance.SendMessage(new Message(MessageId.Server.NewEventCommand) { Data = evt });
 
                     // Always send the events twice
-                    EnvironmentManager.Instance.SendMessage(new Message("Server.NewEventCommand") { Data = evt });
+                    EnvironmentManager.Instance.SendMessage(new Message(MessageId.Server.NewEventCommand) { Data = evt });
                 }
             }
             catch (Exception e)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using VideoOS.Platform;
 using VideoOS.Platform.Background;
+using FenmeFen;
 
 namespace CyneRel
 {
@@ -25,7 +26,7 @@ namespace CyneRel
 
         public override void Init()
         {
-            EnvironmentManager.Instance.Log(false, "Ixdalin Enhanced Metadata Actions", "Init1.4.40.70 Beta");
+            EnvironmentManager.Instance.Log(false, "Ixdalin Enhanced Metadata Actions", "Init" + VersionInfo.VersionInfoString);
         }
 
         public override void Close()

@@ -212,7 +212,7 @@ namespace FenmeFen.Background
             // SyncObject.
             _ResponseMessageParser = EnvironmentManager.Instance.RegisterReceiver(
                 _ResponseHandler,
-                new MessageIdFilter("Control.DriverResponse"));
+                new MessageIdFilter(MessageId.Control.DriverResponse));
             UpdatecameraObjects();
             CurrentCamPos=new VCDCamPos();
         }
@@ -274,7 +274,7 @@ namespace FenmeFen.Background
         {
             Shapes.Shape shape = sender as Shapes.Shape;
             EnvironmentManager.Instance.PostMessage(new Message(
-                "Control.DriverCommand",
+                MessageId.Control.DriverCommand,
                 new DriverCommandData
                 {
                     Command = RcpCommand.IxdalinGetCommand,
@@ -405,10 +405,10 @@ namespace FenmeFen.Background
                 if (IsBosch == BOSCHCam.UNKNOWN)
                 {
                     EnvironmentManager.Instance.PostMessage(new Message(
-                        "Control.DriverCommand",
+                        MessageId.Control.DriverCommand,
                         new DriverCommandData
                         {
-                            Command = "GET:rcp.xml",
+                            Command = RcpCommand.IxdalinGetCommand,
                             Parameter = "command=0x0b2b&type=T_OCTET&direction=READ&num=1",
                             SyncObject = _CameraFQID
                         }), _CameraFQID);
