@@ -113,19 +113,19 @@ namespace IxdalinTests
             var page = (BIT_OptionsUserControl)options.GenerateUserControl();
             Assert.True(page.EnablePlugin && page.EnableKeepAlive && page.EnableObjectTrajectory);
             Assert.False(page.EnableObjectClassification);
-            Assert.Equal(30m, page.ThresoldPercentae);
+            Assert.Equal(30m, page.ThresholdPercentage);
             Assert.Equal(20m, page.MaxNumberOfObjects);
             Assert.Equal("Tomato", page.ColorFireObject);
 
             page.EnableKeepAlive = false;
-            page.ThresoldPercentae = 45;
+            page.ThresholdPercentage = 45;
             page.ColorFireObject = "#102030";
             Assert.True(options.SaveChanges());
             options.Close();
 
             var reloaded = (BIT_OptionsUserControl)new BIT_OptionsDialogPlugin().GenerateUserControl();
             Assert.False(reloaded.EnableKeepAlive);
-            Assert.Equal(45m, reloaded.ThresoldPercentae);
+            Assert.Equal(45m, reloaded.ThresholdPercentage);
             Assert.Equal("#102030", reloaded.ColorFireObject);
             Assert.Equal(page.FontCounter, reloaded.FontCounter);
         }

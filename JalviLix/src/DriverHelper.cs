@@ -55,32 +55,32 @@ namespace JalviLix
             //get camera details
             Camera camera = new Camera(cameraFqid);
             // get hardware details
-            Hardware hardwardDetails = new Hardware(EnvironmentManager.Instance.CurrentSite.ServerId, camera.ParentItemPath);
+            Hardware hardware = new Hardware(EnvironmentManager.Instance.CurrentSite.ServerId, camera.ParentItemPath);
             //get HardwareDriverSettings
-            HardwareDriverSettings Hardware1 = hardwardDetails.HardwareDriverSettingsFolder.HardwareDriverSettings.FirstOrDefault();
-            if (Hardware1 != null)
+            HardwareDriverSettings driverSettings = hardware.HardwareDriverSettingsFolder.HardwareDriverSettings.FirstOrDefault();
+            if (driverSettings != null)
             {
                 //get HardwareDriverSetting Child items
-                HardwareDriverSettingsChildItem Hardware1Children =
-                        Hardware1.HardwareDriverSettingsChildItems.FirstOrDefault();
-                if (Hardware1Children != null)
+                HardwareDriverSettingsChildItem driverSettingsChild =
+                        driverSettings.HardwareDriverSettingsChildItems.FirstOrDefault();
+                if (driverSettingsChild != null)
                 {
                     //check if there is product id property in hardware level
-                    string thisKeyHardwareProductId = Hardware1Children.GetPropertyKeys().
+                    string thisKeyHardwareProductId = driverSettingsChild.GetPropertyKeys().
                         FirstOrDefault(k => k.StartsWith("hardware/ProductID", true, CultureInfo.InvariantCulture));
-                    string thisKeyProductId = Hardware1Children.GetPropertyKeys().
+                    string thisKeyProductId = driverSettingsChild.GetPropertyKeys().
                         FirstOrDefault(k => k.StartsWith("ProductID", true, CultureInfo.InvariantCulture));
                     if (thisKeyHardwareProductId != null)
                     {
                         //use value fron this key to get product ID
-                        string thisProductId = Hardware1Children.GetProperty(thisKeyHardwareProductId);
-                        return new CameraDetails(hardwardDetails.Model, hardwardDetails.Address, thisProductId);
+                        string thisProductId = driverSettingsChild.GetProperty(thisKeyHardwareProductId);
+                        return new CameraDetails(hardware.Model, hardware.Address, thisProductId);
                     }
                     if (thisKeyProductId != null)
                     {
                         //use value from this key to get product ID
-                        string thisProductId = Hardware1Children.GetProperty(thisKeyProductId);
-                        return new CameraDetails(hardwardDetails.Model, hardwardDetails.Address, thisProductId);
+                        string thisProductId = driverSettingsChild.GetProperty(thisKeyProductId);
+                        return new CameraDetails(hardware.Model, hardware.Address, thisProductId);
                     }
                 }
             }

@@ -69,20 +69,20 @@ namespace JalviLix
             }
             if (mode != "Basic" && (user != "" || pw != ""))
             {
-                var cred1 = new NetworkCredential(user, pw);
-                Environment.AddServer(new Uri(where), cred1);
+                var credentials = new NetworkCredential(user, pw);
+                Environment.AddServer(new Uri(where), credentials);
                 _eventLog?.WriteEntry("Added Milestone server setup: " + user + " at " + where, EventLogEntryType.Information);
             }
             else if (user == "" && pw == "")
             {
-                var cred1 = CredentialCache.DefaultNetworkCredentials;
-                Environment.AddServer(new Uri(where), cred1);
+                var credentials = CredentialCache.DefaultNetworkCredentials;
+                Environment.AddServer(new Uri(where), credentials);
                 _eventLog?.WriteEntry("Added Milestone server setup: " + user + " :  at " + where, EventLogEntryType.Information);
             }
             else
             {
-                CredentialCache credCache2 = Util.BuildCredentialCache(new Uri(where), user, pw, "Basic");
-                Environment.AddServer(new Uri(where), credCache2);
+                CredentialCache credentialCache = Util.BuildCredentialCache(new Uri(where), user, pw, "Basic");
+                Environment.AddServer(new Uri(where), credentialCache);
                 _eventLog?.WriteEntry("Added Milestone server setup: " + user + " :  at " + where, EventLogEntryType.Information);
             }
 
@@ -122,8 +122,8 @@ namespace JalviLix
             string type = "Negotiate";
             if (isBasic)
                 type = "Basic";
-            CredentialCache credCache2 = Util.BuildCredentialCache(new Uri(location), user, pw, type);
-            Environment.AddServer(new Uri(location), credCache2);
+            CredentialCache credentialCache = Util.BuildCredentialCache(new Uri(location), user, pw, type);
+            Environment.AddServer(new Uri(location), credentialCache);
             try
             {
                 Environment.Login(new Uri(location), false);

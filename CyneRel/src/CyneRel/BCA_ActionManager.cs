@@ -156,7 +156,7 @@ namespace CyneRel
                 // cut at the first NUL. For example, "Zone A" followed by 58 NULs becomes "Zone
                 // A". A name that fills all 64 bytes, or none when the rule is not found, is kept.
                 int firstNul = ruleName.IndexOf('\0');
-                String realyRuleName = firstNul < 0 ? ruleName : ruleName.Substring(0, firstNul);// remove trailing zeros
+                String trimmedRuleName = firstNul < 0 ? ruleName : ruleName.Substring(0, firstNul);// remove trailing zeros
 
                 // create event using sync
                 // populate event with data and call api send event message
@@ -195,7 +195,7 @@ namespace CyneRel
                 }
 
 
-                EnvironmentManager.Instance.Log(false, "Ixdalin Enhanced Metadata Actions: Creating " , " Message: " + ruleTypeString + " : " + realyRuleName + " Length: " + realyRuleName.Length);
+                EnvironmentManager.Instance.Log(false, "Ixdalin Enhanced Metadata Actions: Creating " , " Message: " + ruleTypeString + " : " + trimmedRuleName + " Length: " + trimmedRuleName.Length);
 
                 AnalyticsEvent evt = new AnalyticsEvent
                 {
@@ -206,11 +206,11 @@ namespace CyneRel
                         MessageId = EventMessageId,
                         Source = EventSrc,
                         Timestamp = sync.Timestamp,
-                        Name = realyRuleName,
+                        Name = trimmedRuleName,
                         Type = ruleTypeString,
-                        CustomTag = realyRuleName
+                        CustomTag = trimmedRuleName
                     },
-                    Description = "IXDALIN ANALYTICS EVENT: " + EventMessage + " : " + ruleTypeString + " : " + realyRuleName,
+                    Description = "IXDALIN ANALYTICS EVENT: " + EventMessage + " : " + ruleTypeString + " : " + trimmedRuleName,
                     Vendor = new Vendor
                     {
                         Name = IxdalinCommons.CompanyName
@@ -269,7 +269,7 @@ namespace CyneRel
                             EnvironmentManager.Instance.Log(false, "BCA_PluginItemManager", " Parsing: " + resReceived + Environment.NewLine);
 
                             int i = 0;
-                            byte[] pixelarray = new byte[1310];
+                            byte[] responseBytes = new byte[1310];
                             UInt32 index = 0;
                             // The result string is hex text with two digits per byte. For example,
                             // "002A" gives the bytes 0x00 and 0x2A. The buffer holds at most 1310
@@ -278,7 +278,7 @@ namespace CyneRel
                             {
                                 var strHex = resReceived.Substring(i, 2).ToLower();
                                 byte b = byte.Parse(strHex, System.Globalization.NumberStyles.HexNumber);
-                                pixelarray[index] = (byte)b;
+                                responseBytes[index] = (byte)b;
                                 index++;
                             }
 
@@ -287,12 +287,12 @@ namespace CyneRel
                             i = 0;
                             // The first two bytes are a big-endian result id. NetworkToHostOrder
                             // swaps them into host order, so bytes 00 05 read as 5.
-                            var ExecuteTaskResultID = BitConverter.ToInt16(pixelarray, i);
+                            var ExecuteTaskResultID = BitConverter.ToInt16(responseBytes, i);
                             i = i + 2;
                             var ExecuteTaskResultIDLittleEndian = System.Net.IPAddress.NetworkToHostOrder(ExecuteTaskResultID);
 
                             // Number Entries in Rule
-                            var NumberEntriesinRuleFBDT = BitConverter.ToInt16(pixelarray, i);
+                            var NumberEntriesinRuleFBDT = BitConverter.ToInt16(responseBytes, i);
                             i = i + 2;
                             var NumberEntriesinRuleFBDTLittleEndian = System.Net.IPAddress.NetworkToHostOrder(NumberEntriesinRuleFBDT);
                             EnvironmentManager.Instance.Log(false, "BCA_PluginItemManager", " Parsed VIPROC TASK NAMES #: " + NumberEntriesinRuleFBDTLittleEndian.ToString() + " Type: " + ExecuteTaskResultIDLittleEndian.ToString() + Environment.NewLine);
@@ -303,11 +303,11 @@ namespace CyneRel
                             // starts at 136.
                             for (cn = 0; cn < NumberEntriesinRuleFBDTLittleEndian; cn++)
                             {
-                                byte ruleId = pixelarray[i++];
-                                byte myruleType = pixelarray[i++];
+                                byte ruleId = responseBytes[i++];
+                                byte myruleType = responseBytes[i++];
                                 // Stops once a full 64-byte name would run past the buffer.
-                                if (i + 64 > pixelarray.Length) break;
-                                string myruleName = System.Text.Encoding.UTF8.GetString(pixelarray, i, 64);
+                                if (i + 64 > responseBytes.Length) break;
+                                string myruleName = System.Text.Encoding.UTF8.GetString(responseBytes, i, 64);
                                 i = i + 64;
 
                                 EnvironmentManager.Instance.Log(false, "BCA_PluginItemManager", " Parsed Rule: " + myruleName + " ID: " + ruleId + " Type: " + myruleType + Environment.NewLine);

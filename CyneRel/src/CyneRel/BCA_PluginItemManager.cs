@@ -74,7 +74,7 @@ namespace CyneRel
         public static string EventMessageGeneralAnalyticsAlarmRising = "IXDALIN Analytics alarm started";
         public static string EventMessageGeneralAnalyticsAlarmFalling = "IXDALIN Analytics alarm stopped";
 
-        Guid bCA_PluginKind;
+        Guid pluginKind;
         Guid Item1Guid = new Guid("A00C3327-C015-4D30-A6AB-16D736B0EBFD");
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace CyneRel
         /// </summary>
         public BCA_PluginItemManager(Guid PluginKind)
         {
-            bCA_PluginKind = PluginKind;
+            pluginKind = PluginKind;
             EnvironmentManager.Instance.Log(false, "Ixdalin Enhanced Metadata Actions", "Created" + Environment.NewLine);
         }
 

@@ -31,15 +31,15 @@ namespace FenmeFen.Background
         /// UpdatecameraObjects, which replaces these arrays only when the option exceeds their
         /// current length.
         /// </summary>
-        private static int mxNofO = (int)FenmeFen.Client.BIT_OptionsDialogPlugin.MaxNofObjects;
+        private static int maxNofObjects = (int)FenmeFen.Client.BIT_OptionsDialogPlugin.MaxNofObjects;
 
-        public Shapes.Polygon[] _shapes = new Shapes.Polygon[mxNofO];
-        public Shapes.Polyline[] _trajectory = new Shapes.Polyline[mxNofO];
-        public Shapes.Ellipse[] _outOfBoundsMarker = new Shapes.Ellipse[mxNofO];
+        public Shapes.Polygon[] _shapes = new Shapes.Polygon[maxNofObjects];
+        public Shapes.Polyline[] _trajectory = new Shapes.Polyline[maxNofObjects];
+        public Shapes.Ellipse[] _outOfBoundsMarker = new Shapes.Ellipse[maxNofObjects];
 
-        public Shapes.Polygon[] _primitive_Field = new Shapes.Polygon[mxNofO];
-        public Shapes.Polyline[] _primitive_Route = new Shapes.Polyline[mxNofO];
-        public Shapes.Polyline[] _primitive_Line = new Shapes.Polyline[mxNofO];
+        public Shapes.Polygon[] _primitive_Field = new Shapes.Polygon[maxNofObjects];
+        public Shapes.Polyline[] _primitive_Route = new Shapes.Polyline[maxNofObjects];
+        public Shapes.Polyline[] _primitive_Line = new Shapes.Polyline[maxNofObjects];
 
         public EVCD_DomeStatus DomeStatus { get; set; } = (EVCD_DomeStatus)100;
         /// <summary>
@@ -59,7 +59,7 @@ namespace FenmeFen.Background
         public VideoOS.ConfigurationAPI.ConfigurationItem CameraConfigItem { get; set; }
         public String _Name { get; }
         internal DateTime LastKeepAlive { get; set; } = DateTime.MinValue; // Last time KeepAlive command was sent to camera
-        public Int32 _vcdDecoderetries { get; set; }
+        public Int32 _vcdDecoderRetries { get; set; }
         public object HardwareConfigItem { get;internal set; }
         #endregion
 
@@ -221,13 +221,13 @@ namespace FenmeFen.Background
         {
             if (BIT_OptionsDialogPlugin.MaxNofObjects > _shapes.Length)
             {
-                mxNofO = (int)BIT_OptionsDialogPlugin.MaxNofObjects;
-                _shapes = new Shapes.Polygon[mxNofO];
-                _trajectory = new Shapes.Polyline[mxNofO];
-                _outOfBoundsMarker = new Shapes.Ellipse[mxNofO];
-                _primitive_Field = new Shapes.Polygon[mxNofO];
-                _primitive_Route = new Shapes.Polyline[mxNofO];
-                _primitive_Line = new Shapes.Polyline[mxNofO];
+                maxNofObjects = (int)BIT_OptionsDialogPlugin.MaxNofObjects;
+                _shapes = new Shapes.Polygon[maxNofObjects];
+                _trajectory = new Shapes.Polyline[maxNofObjects];
+                _outOfBoundsMarker = new Shapes.Ellipse[maxNofObjects];
+                _primitive_Field = new Shapes.Polygon[maxNofObjects];
+                _primitive_Route = new Shapes.Polyline[maxNofObjects];
+                _primitive_Line = new Shapes.Polyline[maxNofObjects];
             }
 
             for (int i = 0; i < BIT_OptionsDialogPlugin.MaxNofObjects; i++)

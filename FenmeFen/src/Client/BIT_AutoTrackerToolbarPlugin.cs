@@ -20,7 +20,7 @@ namespace FenmeFen.Client
         /// <summary>
         /// Get information for how to use the localizable texts
         /// </summary>
-        internal static string GetTranslation(string ectractfromResoucefile)
+        internal static string GetTranslation(string resourceName)
         {
             // Find the current thread's UI culture
             var culture = System.Threading.Thread.CurrentThread.CurrentUICulture;
@@ -29,7 +29,7 @@ namespace FenmeFen.Client
             // has no resource for this culture or its fallbacks, so every caller supplies its own
             // English default.
             var resourceManager = new System.Resources.ResourceManager("FenmeFen.Resources.BIT_OptionsUserControl", System.Reflection.Assembly.GetExecutingAssembly());
-            string resSource = resourceManager.GetString(ectractfromResoucefile, culture);
+            string resSource = resourceManager.GetString(resourceName, culture);
             return resSource;
         }
     }
@@ -211,21 +211,21 @@ namespace FenmeFen.Client
             // Without a tracker the menu still opens, but it is empty.
             if (_received.hasITracker)
             {
-                string dynString1 = Toolbar.GetTranslation("Off");
-                if (dynString1 == null)
-                    dynString1 = "Off";
+                string offText = Toolbar.GetTranslation("Off");
+                if (offText == null)
+                    offText = "Off";
 
-                string dynString2 = Toolbar.GetTranslation("Auto");
-                if (dynString2 == null)
-                    dynString2 = "Auto";
+                string autoText = Toolbar.GetTranslation("Auto");
+                if (autoText == null)
+                    autoText = "Auto";
 
-                string dynString3 = Toolbar.GetTranslation("Click");
-                if (dynString3 == null)
-                    dynString3 = "Click";
+                string clickText = Toolbar.GetTranslation("Click");
+                if (clickText == null)
+                    clickText = "Click";
 
-                ToolStripMenuItem offMenu = new ToolStripMenuItem(dynString1, Properties.Resources.off, offMenu_Click);
-                ToolStripMenuItem autoMenu = new ToolStripMenuItem(dynString2, Properties.Resources.auto, autoMenu_Click);
-                ToolStripMenuItem clickMenu = new ToolStripMenuItem(dynString3, Properties.Resources.click, clickMenu_Click);
+                ToolStripMenuItem offMenu = new ToolStripMenuItem(offText, Properties.Resources.off, offMenu_Click);
+                ToolStripMenuItem autoMenu = new ToolStripMenuItem(autoText, Properties.Resources.auto, autoMenu_Click);
+                ToolStripMenuItem clickMenu = new ToolStripMenuItem(clickText, Properties.Resources.click, clickMenu_Click);
 
                 // At most one item is checked, matching the last tracker state received for this
                 // camera.

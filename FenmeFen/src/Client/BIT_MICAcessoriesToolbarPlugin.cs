@@ -176,14 +176,14 @@ namespace FenmeFen.Client
             if (_receivedMIC.hasIRLight)
             {
                 // Four IR modes, each with its own click handler.
-                ToolStripMenuItem miciRIll = new ToolStripMenuItem("MIC IR Illumination");
+                ToolStripMenuItem irIllumination = new ToolStripMenuItem("MIC IR Illumination");
 
-                miciRIll.DropDownItems.Add("OFF", FenmeFen.Properties.Resources.off, offMenu_ClickIR);
-                miciRIll.DropDownItems.Add("ON", FenmeFen.Properties.Resources.auto, onMenu_ClickIR);
-                miciRIll.DropDownItems.Add("AUTO", FenmeFen.Properties.Resources.click, autoMenu_ClickIR);
-                miciRIll.DropDownItems.Add("AUTO COVERT ONLY", FenmeFen.Properties.Resources.click, autoCovertMenu_ClickIR);
+                irIllumination.DropDownItems.Add("OFF", FenmeFen.Properties.Resources.off, offMenu_ClickIR);
+                irIllumination.DropDownItems.Add("ON", FenmeFen.Properties.Resources.auto, onMenu_ClickIR);
+                irIllumination.DropDownItems.Add("AUTO", FenmeFen.Properties.Resources.click, autoMenu_ClickIR);
+                irIllumination.DropDownItems.Add("AUTO COVERT ONLY", FenmeFen.Properties.Resources.click, autoCovertMenu_ClickIR);
                 
-                cms.Items.Add(miciRIll);
+                cms.Items.Add(irIllumination);
                 cms.Items.Add(new ToolStripSeparator());
             }
 

@@ -270,8 +270,7 @@ namespace FenmeFen.Client
             _userControl.EnableProperties = EnableProperties;
             _userControl.EnableNativeOverlays = EnableNativeOverlays;
             _userControl.EnableObjectTrajectory = EnableObjectTrajectory;
-            // Property names on the user control are used as they stand.
-            _userControl.ThresoldPercentae = ThresholdPercentage;
+            _userControl.ThresholdPercentage = ThresholdPercentage;
             _userControl.MaxNumberOfObjects = MaxNofObjects;
 
             // ColorRegularObject is null when colour loading never ran or failed, so the control
@@ -398,7 +397,7 @@ namespace FenmeFen.Client
                 FontCounter = _userControl.FontCounter;
                 ColorObjectProperties = _userControl.ColorObjectProp;
                 FontObjectProperties = _userControl.FontObjectProp;
-                ThresholdPercentage = _userControl.ThresoldPercentae;
+                ThresholdPercentage = _userControl.ThresholdPercentage;
                 MaxNofObjects = _userControl.MaxNumberOfObjects;
             }
             // The control is dropped after every call, so a later SaveChanges without a new

@@ -65,7 +65,7 @@ namespace FenmeFen.Client
         public bool EnableProperties { get => _enableProperties.Checked; set => _enableProperties.Checked = value; }
         public bool EnableNativeOverlays { get => _enableNativeOverlays.Checked; set => _enableNativeOverlays.Checked = value; }
         public bool EnableObjectTrajectory { get => _enableObjectTrajectory.Checked; set => _enableObjectTrajectory.Checked = value; }
-        public decimal ThresoldPercentae { get => _thresholdPercentage.Value; set => _thresholdPercentage.Value = value; }
+        public decimal ThresholdPercentage { get => _thresholdPercentage.Value; set => _thresholdPercentage.Value = value; }
         public decimal MaxNumberOfObjects { get => _maxNumberOfObjects.Value; set => _maxNumberOfObjects.Value = value; }
         public string ColorRegularObject { get => GetColor(_colorRegularObject); set => SetColor(_colorRegularObject, value); }
         public string ColorAlarmObject { get => GetColor(_colorAlarmObject); set => SetColor(_colorAlarmObject, value); }

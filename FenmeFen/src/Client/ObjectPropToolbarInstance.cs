@@ -49,14 +49,14 @@ namespace FenmeFen.Client
         {
             try
             {
-                BCA_Definition.ToolBarMessageData tmp = message.Data as BCA_Definition.ToolBarMessageData;
-                if (tmp != null)
+                BCA_Definition.ToolBarMessageData result = message.Data as BCA_Definition.ToolBarMessageData;
+                if (result != null)
                 {
 
                     // A message for another camera leaves Visible and Enabled as they were.
-                    if (tmp.CameraFQID.EqualGuids(BIT_Background.FindCurrentCamera(_viewItemInstance, _window)))
+                    if (result.CameraFQID.EqualGuids(BIT_Background.FindCurrentCamera(_viewItemInstance, _window)))
                     {
-                        if (tmp.isEnabled)
+                        if (result.isEnabled)
                         {
                             Visible = true;
                             Enabled = true;
@@ -70,7 +70,7 @@ namespace FenmeFen.Client
                     // The message data is kept, but the next Activate reads the table again before
                     // using it.
                     _received = null;
-                    _received = tmp;
+                    _received = result;
                   
                 }
             }
@@ -102,8 +102,8 @@ namespace FenmeFen.Client
                     return existingVal; });
             }
 
-            ContextMenuStrip objKeys = new ContextMenuStrip();
-            objKeys.ShowCheckMargin = true;
+            ContextMenuStrip contextMenu = new ContextMenuStrip();
+            contextMenu.ShowCheckMargin = true;
 
             string CategoryStringShowCategories = Toolbar.GetTranslation("ShowCategories");
             if (CategoryStringShowCategories == null)
@@ -122,10 +122,10 @@ namespace FenmeFen.Client
 
             // Only the "all categories" item is added. carsMenu is built and checked but never
             // shown.
-            objKeys.Items.Add(objMenu);
+            contextMenu.Items.Add(objMenu);
 
             // The menu opens at the mouse pointer and drops up and to the right.
-            objKeys.Show(Cursor.Position, ToolStripDropDownDirection.AboveRight);
+            contextMenu.Show(Cursor.Position, ToolStripDropDownDirection.AboveRight);
         }
 
         public override void Close()
