@@ -205,8 +205,7 @@ namespace JalviLix
             d2 = d2.AddMilliseconds(-d2.Millisecond);
             MD5 md5Hash = MD5.Create();
             string baseHash = d2.ToLongDateString() + salt + d2.ToLongTimeString();
-            byte[] bhash = md5Hash.ComputeHash(Encoding.Unicode.GetBytes(baseHash));
-            return bhash;
+            return md5Hash.ComputeHash(Encoding.Unicode.GetBytes(baseHash));
         }
         /// <summary>
         /// Encode a key that is persistent on this machine within domain
@@ -229,9 +228,7 @@ namespace JalviLix
                     CryptoHelper.CreateSymmetricAlgorithmConfigurationXml(EncryptionAlgorithm.Rijndael,
                                                                   random,
                                                                   salt));
-                byte[] encoded = cs.EncryptStringData(uName);
-
-                return encoded;
+                return cs.EncryptStringData(uName);
             }
             catch (Exception)
             {
@@ -261,8 +258,7 @@ namespace JalviLix
                     CryptoHelper.CreateSymmetricAlgorithmConfigurationXml(EncryptionAlgorithm.Rijndael,
                                                                   random,
                                                                   salt));
-                string decoded = cs.DecryptStringData(encoded);
-                return decoded;
+                return cs.DecryptStringData(encoded);
             }
             catch (Exception)
             {

@@ -169,7 +169,7 @@ namespace CyneRel
 
                  
                 String EventMessage = "";
-                Guid EventMessageId = new Guid(); ;
+                Guid EventMessageId = new Guid();
                 if (sync.IsRising)
                 {
                     // RuleNumber is zero-based and the message shows 1 to 16. Rule 0 therefore
@@ -260,7 +260,6 @@ namespace CyneRel
                     if (resReceived.Contains("0x0b2b")) // 0x2b0b
                     {
                         xpath = "rcp/result/str";
-                        doc.Load(new System.IO.StringReader(responseData));
 
                         node = doc.SelectSingleNode(xpath);
                         if (node != null)
@@ -278,7 +277,7 @@ namespace CyneRel
                             {
                                 var strHex = resReceived.Substring(i, 2).ToLower();
                                 byte b = byte.Parse(strHex, System.Globalization.NumberStyles.HexNumber);
-                                responseBytes[index] = (byte)b;
+                                responseBytes[index] = b;
                                 index++;
                             }
 

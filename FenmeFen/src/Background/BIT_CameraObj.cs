@@ -119,7 +119,7 @@ namespace FenmeFen.Background
                 }
             }
 
-            return (UserHasITrackerAccess[serverId] == ACCESSSTATE.GRANTED) ? true : false;
+            return UserHasITrackerAccess[serverId] == ACCESSSTATE.GRANTED;
         }
 
         public Boolean HasCatPersmission()
@@ -139,7 +139,7 @@ namespace FenmeFen.Background
                 }
             }
 
-            return (UserHasCatAccess[serverId] == ACCESSSTATE.GRANTED) ? true : false;
+            return UserHasCatAccess[serverId] == ACCESSSTATE.GRANTED;
         }
 
         public void closeVCDDecoder()

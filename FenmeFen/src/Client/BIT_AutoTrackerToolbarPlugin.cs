@@ -29,8 +29,7 @@ namespace FenmeFen.Client
             // has no resource for this culture or its fallbacks, so every caller supplies its own
             // English default.
             var resourceManager = new System.Resources.ResourceManager("FenmeFen.Resources.BIT_OptionsUserControl", System.Reflection.Assembly.GetExecutingAssembly());
-            string resSource = resourceManager.GetString(resourceName, culture);
-            return resSource;
+            return resourceManager.GetString(resourceName, culture);
         }
     }
 

@@ -130,7 +130,6 @@ namespace FenmeFen.Client
                     }
                     // The message data replaces the field, but the next message or Activate reads
                     // the table again before using it.
-                    _receivedMIC = null;
                     _receivedMIC = result;
                 }
             }

@@ -181,7 +181,7 @@ namespace FenmeFen.Client
                 {
                     // By default the object limit is 20 and the confidence threshold is 30
                     // percent.
-                    MaxNofObjects = (decimal)20.0;
+                    MaxNofObjects = 20m;
                 }
                 else
                 {
@@ -190,7 +190,7 @@ namespace FenmeFen.Client
                 propertyValue = GetProperty(propPercentage);
                 if (propertyValue == null)
                 {
-                    ThresholdPercentage = (decimal)30.0;
+                    ThresholdPercentage = 30m;
                 }
                 else
                 {
@@ -202,8 +202,8 @@ namespace FenmeFen.Client
                 EnablePlugin = true;
                 EnableKeepAlive = true;
                 EnableObjectTrajectory = true;
-                MaxNofObjects = (decimal)20.0;
-                ThresholdPercentage = (decimal)30.0;
+                MaxNofObjects = 20m;
+                ThresholdPercentage = 30m;
             }
             try
             {
@@ -227,8 +227,7 @@ namespace FenmeFen.Client
                     // it.
                     FontCounter = System.Net.WebUtility.HtmlEncode(fontConverter.ConvertToString(defaultCounterFont));
                     ColorObjectProperties = ColorTranslator.ToHtml(defaultObjectPropertiesColor);
-                    var fontConverter2 = new FontConverter();
-                    FontObjectProperties = System.Net.WebUtility.HtmlEncode(fontConverter2.ConvertToString(defaultObjectPropertiesFont));
+                    FontObjectProperties = System.Net.WebUtility.HtmlEncode(fontConverter.ConvertToString(defaultObjectPropertiesFont));
                 }
                 else
                 {

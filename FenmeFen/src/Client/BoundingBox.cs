@@ -207,9 +207,7 @@ namespace FenmeFen.Client
 
         public bool obj_id_exists(int id)
         {
-            if (_dict_of_boxes.ContainsKey(id))
-                return true;
-            return false;
+            return _dict_of_boxes.ContainsKey(id);
         }
 
         public string printBB()

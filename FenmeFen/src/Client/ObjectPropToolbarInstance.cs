@@ -69,7 +69,6 @@ namespace FenmeFen.Client
 
                     // The message data is kept, but the next Activate reads the table again before
                     // using it.
-                    _received = null;
                     _received = result;
                   
                 }
@@ -96,10 +95,7 @@ namespace FenmeFen.Client
                 _received = new BCA_Definition.ToolBarMessageData();
                 // The update delegate always returns the new instance, so any existing entry for
                 // the camera is replaced with _received.
-                BIT_Background._cameraCapaLookUptable.AddOrUpdate(BIT_Background.FindCurrentCamera(_viewItemInstance, _window), _received, (key, existingVal) => {
-                    if (_received != existingVal)
-                        existingVal = _received;
-                    return existingVal; });
+                BIT_Background._cameraCapaLookUptable.AddOrUpdate(BIT_Background.FindCurrentCamera(_viewItemInstance, _window), _received, (key, existingVal) => _received);
             }
 
             ContextMenuStrip contextMenu = new ContextMenuStrip();
