@@ -92,7 +92,7 @@ namespace FenmeFen
             _topTreeNodeImage = new Bitmap(JalviLix.Properties.Resources.Ixdalin_TopNode_Single_Small);
 
 
-            EnvironmentManager.Instance.Log(false, Background.BIT_Background.NameSatic, "Init: " + pluginName);
+            EnvironmentManager.Instance.Log(false, Background.BIT_Background.NameStatic, "Init: " + pluginName);
         }
         /// <summary>
         /// Which parts get registered depends on the host. The Smart Client gets the three toolbar

@@ -17,7 +17,7 @@ namespace CyneRel
     /// </summary>
     internal class BCA_ActionManager : ActionManager
     {
-        private object _ResponseMessageParser;
+        private object _responseReceiver;
         /// <summary>
         /// Posted with each driver command as its sync object and returned with the driver
         /// response. It carries what the event needs that the response itself lacks: source camera,
@@ -103,7 +103,7 @@ namespace CyneRel
         {
             // Every Control.DriverResponse reaches this handler, whether or not this class posted
             // the command. The sync object is what ties a response back to its request.
-            _ResponseMessageParser = EnvironmentManager.Instance.RegisterReceiver(_ResponseHandler, new MessageIdFilter(MessageId.Control.DriverResponse));
+            _responseReceiver = EnvironmentManager.Instance.RegisterReceiver(_ResponseHandler, new MessageIdFilter(MessageId.Control.DriverResponse));
         }
         #region Response parser
         /// <summary>
@@ -343,7 +343,7 @@ namespace CyneRel
         ~BCA_ActionManager()
         {
             // UnRegister receiver
-            EnvironmentManager.Instance.UnRegisterReceiver(_ResponseMessageParser);      
+            EnvironmentManager.Instance.UnRegisterReceiver(_responseReceiver);      
         }
 
         #endregion

@@ -21,7 +21,7 @@ namespace FenmeFen.Background
     /// </summary>
     internal class BIT_Background : BackgroundPlugin
     {
-        internal const string NameSatic = "Ixdalin Enhanced Metadata Background";
+        internal const string NameStatic = "Ixdalin Enhanced Metadata Background";
 
         /// <summary>
         /// Capabilities per camera, shared by the toolbar instances and this plugin.
@@ -51,7 +51,7 @@ namespace FenmeFen.Background
 
         public override string Name
         {
-            get { return NameSatic; }
+            get { return NameStatic; }
         }
 
         public override List<EnvironmentType> TargetEnvironments
@@ -181,7 +181,7 @@ namespace FenmeFen.Background
             }
             catch (Exception ex)
             {
-                EnvironmentManager.Instance.Log(false, NameSatic, "No camera details: " + ex.Message);
+                EnvironmentManager.Instance.Log(false, NameStatic, "No camera details: " + ex.Message);
                 entry.isEnabled = false;
             }
 
@@ -224,7 +224,7 @@ namespace FenmeFen.Background
                 }
                 catch (Exception ex)
                 {
-                    EnvironmentManager.Instance.Log(true, NameSatic, "Keep alive failed", ex);
+                    EnvironmentManager.Instance.Log(true, NameStatic, "Keep alive failed", ex);
                 }
             }
         }

@@ -66,7 +66,7 @@ namespace FenmeFen.Background
         #region
         private FQID _CameraFQID;
         private RcpCommand _rcpCommand = new RcpCommand();
-        private object _ResponseMessageParser;
+        private object _responseReceiver;
         #endregion
 
         #region Public Methods
@@ -98,7 +98,7 @@ namespace FenmeFen.Background
             UserHasCatAccess.Clear();
         }
 
-        public Boolean HasITrackerPersmission()
+        public Boolean HasITrackerPermission()
         {
             // The check runs only once per server and reset. The answer is cached for the server
             // of the camera that asks.
@@ -122,9 +122,9 @@ namespace FenmeFen.Background
             return UserHasITrackerAccess[serverId] == ACCESSSTATE.GRANTED;
         }
 
-        public Boolean HasCatPersmission()
+        public Boolean HasCatPermission()
         {
-            // Same caching rule as HasITrackerPersmission, for the SHOWCATEGORIES right.
+            // Same caching rule as HasITrackerPermission, for the SHOWCATEGORIES right.
             Guid serverId = _CameraFQID.ServerId.Id;
             if (!UserHasCatAccess.ContainsKey(serverId))
             {
@@ -210,7 +210,7 @@ namespace FenmeFen.Background
             _overlayPlaybackTime = DateTime.MinValue;
             // Responses come from the driver commands that CheckBoschPTZ posts with this camera as
             // SyncObject.
-            _ResponseMessageParser = EnvironmentManager.Instance.RegisterReceiver(
+            _responseReceiver = EnvironmentManager.Instance.RegisterReceiver(
                 _ResponseHandler,
                 new MessageIdFilter(MessageId.Control.DriverResponse));
             UpdatecameraObjects();
@@ -312,7 +312,7 @@ namespace FenmeFen.Background
         /// </summary>
         internal void Close()
         {
-            EnvironmentManager.Instance.UnRegisterReceiver(_ResponseMessageParser);
+            EnvironmentManager.Instance.UnRegisterReceiver(_responseReceiver);
         }
 
         /// <summary>
@@ -335,7 +335,7 @@ namespace FenmeFen.Background
                 _primitive_Field[i] = null;
                 _primitive_Route[i] = null;
             }
-            EnvironmentManager.Instance.UnRegisterReceiver(_ResponseMessageParser);
+            EnvironmentManager.Instance.UnRegisterReceiver(_responseReceiver);
         }
         #endregion
 
@@ -351,7 +351,7 @@ namespace FenmeFen.Background
             // caller whether one was queued, not whether it was sent.
             if ((IsPTZ == PTZmode.IS_PTZ) && (IsBosch == BOSCHCam.IS_BOSCH))
             {
-                EnvironmentManager.Instance.Log(false, BIT_Background.NameSatic, "Keep alive to: " + _Name);
+                EnvironmentManager.Instance.Log(false, BIT_Background.NameStatic, "Keep alive to: " + _Name);
                 // Queued on the thread pool so the delay never blocks the caller.
                 ThreadPool.QueueUserWorkItem(o =>
                 {
