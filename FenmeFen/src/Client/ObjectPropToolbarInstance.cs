@@ -93,9 +93,8 @@ namespace FenmeFen.Client
             if (_received == null)
             {
                 _received = new BCA_Definition.ToolBarMessageData();
-                // The update delegate always returns the new instance, so any existing entry for
-                // the camera is replaced with _received.
-                BIT_Background._cameraCapaLookUptable.AddOrUpdate(BIT_Background.FindCurrentCamera(_viewItemInstance, _window), _received, (key, existingVal) => _received);
+                // Any existing entry for the camera is replaced with _received.
+                BIT_Background._cameraCapaLookUptable[BIT_Background.FindCurrentCamera(_viewItemInstance, _window)] = _received;
             }
 
             ContextMenuStrip contextMenu = new ContextMenuStrip();
